@@ -167,6 +167,9 @@ public class newOscillatoryModel : Agent
             
             currentTiltedAxis = normalizedStartingVector;
         }
+        movementHistory.Clear();
+        stepCounter = 0;
+        baselineDistance = float.MaxValue;
         foreach (magnet magnet in magnets)
         {
             var rBody = magnet.GetComponent<Rigidbody>();
@@ -671,16 +674,14 @@ public class newOscillatoryModel : Agent
         var currents = BvecMatrix.PseudoInverse().Multiply(magneticFieldVector);
 
         // Calculate the normalized currents
-        float minCurrent = (float)currents.Minimum();
-        float maxCurrent = (float)currents.Maximum();
+        float maxCurrent = (float)currents.AbsoluteMaximum();
 
         for (int i = 0; i < currents.Count; i++)
         {
             float normalizedCurrent = (float)currents[i];
-            // Rescales the currents so the smallest becomes -4 and the largest +4. For example,
-            // currents -1, 0, 3 become -4, -2, 4. This keeps their ordering but not their ratios,
-            // so the resulting field can differ in direction as well as size.
-            currents[i] = Mathf.Lerp(-4f, 4f, (normalizedCurrent - minCurrent)/(maxCurrent - minCurrent));
+            // Scales the currents so the largest in size becomes 4. For example, currents -1, 0, 3
+            // become -4/3, 0, 4. This keeps their ratios, so the field keeps its direction.
+            currents[i] = 4f * normalizedCurrent / maxCurrent;
         }
         Debug.Log($"currents: {currents}");
         // Maps the rescaled currents back through the coil matrix to get the field they would

@@ -97,7 +97,6 @@ namespace UnityEngine
         public static float Abs(float f) => Math.Abs(f);
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
         public static int Clamp(int value, int min, int max) => Math.Clamp(value, min, max);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0f, 1f);
         public static float Repeat(float t, float length) => t - MathF.Floor(t / length) * length;
     }
 

@@ -89,6 +89,12 @@ public class AgentTests
     public void OnActionReceived_TurnsTheHead_AndTailDragPushesItBack()
     {
         newOscillatoryModel agent = Begin();
+        // The field asked for lies in the plane of the field axis and its horizontal normal. With
+        // the moment along that normal, the torque has no part along the axis unless the coils
+        // add a field out of that plane.
+        Vector3 axis = (Line(agent).GetPosition(1) - Line(agent).GetPosition(0)).normalized;
+        Vector3 across = Vector3.Cross(axis, Vector3.up);
+        Head(agent).rotation = Quaternion.AngleAxis(System.MathF.Atan2(across.x, across.z) * Mathf.Rad2Deg, Vector3.up);
         Transform tail = GameObject.Find("Tail2").transform;
         tail.GetComponent<Rigidbody>().velocity = tail.forward;
         Vector3 tailForward = tail.forward;
@@ -97,6 +103,7 @@ public class AgentTests
         Program.Step(agent, 1, "");
 
         Assert.NotEqual(rotation, Head(agent).rotation);
+        Assert.Equal(0f, Vector3.Dot(agent.magnets[0].RigidBody.angularVelocity.normalized, axis), 3);
         float drag = Vector3.Dot(agent.magnets[0].RigidBody.velocity, tailForward);
         Assert.Equal(-2f * agent.tailForce * Program.FixedStep, drag, 4);
     }
