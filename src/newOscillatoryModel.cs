@@ -163,9 +163,7 @@ public class newOscillatoryModel : Agent
             // The tilted field axis starts along the first path segment, so the swimmer initially
             // points down the path.
             startingVector = pathPoints[1] - pathPoints[0];
-            Vector3 normalizedStartingVector = startingVector.normalized;
-            
-            currentTiltedAxis = normalizedStartingVector;
+            currentTiltedAxis = startingVector.normalized;
         }
         movementHistory.Clear();
         stepCounter = 0;
@@ -295,21 +293,19 @@ public class newOscillatoryModel : Agent
         Debug.Log($"agentPos: {agentPos}");
 
         // Compute the direction to the next path point
-        Vector3 agentPosition = magnets[0].transform.position;
         // Unlike toTargetPosition, this direction is taken in world space and is unit length.
-        Vector3 toPathPoint = (pathPoints[currentPointIndex] - agentPosition).normalized;
+        Vector3 toPathPoint = (pathPoints[currentPointIndex] - currentMagnetPos).normalized;
         Vector3 toTargetPosition = targetPos - agentPos; // Vector pointing to the target position
         sensor.AddObservation(toTargetPosition.x); // X-axis difference
         sensor.AddObservation(toTargetPosition.y); // Y-axis difference
         sensor.AddObservation(toTargetPosition.z); //Z-axis difference
 
         // Compute the forward, rightward, and upward alignments
-        Vector3 tiltedAxis = currentTiltedAxis;
-        float forwardAlignment = Vector3.Dot(tiltedAxis, toPathPoint);
+        float forwardAlignment = Vector3.Dot(currentTiltedAxis, toPathPoint);
         // Only the vertical component of the cross product is kept, so this is a signed left/right
         // measure about the world up axis.
-        float rightwardAlignment = Vector3.Cross(tiltedAxis, toPathPoint).y; // Compute the y-axis cross product
-        float angleToUpward = Vector3.Angle(Vector3.up, tiltedAxis);
+        float rightwardAlignment = Vector3.Cross(currentTiltedAxis, toPathPoint).y; // Compute the y-axis cross product
+        float angleToUpward = Vector3.Angle(Vector3.up, currentTiltedAxis);
         // An angle of 0 to 180 degrees maps to -5 to 5, so a horizontal axis (90 degrees) gives 0.
         float normalizedUpwardAlignment = NormalizeValue(angleToUpward, 0f, 180f, -5f, 5f); // Normalized upward alignment
 
@@ -436,16 +432,13 @@ public class newOscillatoryModel : Agent
         // Handle the tilt angle options separately
         int xTiltAngleAction = actionBuffers.DiscreteActions[2];
         int zTiltAngleAction = actionBuffers.DiscreteActions[3];
-        float xTiltAngle;
-        float zTiltAngle;
         // Indices 0, 1 and 2 give -5, 0 and +5 degrees per step.
-        xTiltAngle = (xTiltAngleAction - 1) * 5f;
-        zTiltAngle = (zTiltAngleAction - 1) * 5f;
+        float xTiltAngle = (xTiltAngleAction - 1) * 5f;
+        float zTiltAngle = (zTiltAngleAction - 1) * 5f;
         
         // The tilt accumulates across steps because the previous axis is fed back in.
         currentTiltedAxis = CalculateTiltedAxis(currentTiltedAxis, xTiltAngle, zTiltAngle);
-        Vector3 normalizedTiltedAxis = currentTiltedAxis.normalized;
-        currentTiltedAxis = normalizedTiltedAxis;
+        currentTiltedAxis = currentTiltedAxis.normalized;
 
         ApplyOscillatoryMagneticFieldWithSteering(magnets[0], currentTiltedAxis, B_y, constantFieldY, frequency); 
         
@@ -499,7 +492,6 @@ public class newOscillatoryModel : Agent
                 meanDistance += dist;
             }
             meanDistance /= movementHistory.Count;
-            float localBaselineDistance = baselineDistance;
 
 
 
@@ -507,7 +499,6 @@ public class newOscillatoryModel : Agent
             if (meanDistance < baselineDistance)
             {
                 // Reward is inversely proportional to the mean distance
-                float distanceDecrease = baselineDistance - meanDistance;
                 // The bonus grows as the mean distance shrinks, e.g. a mean of 0.5 gives 1/0.5 ×
                 // 10 = 20.
                 float directionOutput = 1f / meanDistance; 
@@ -595,8 +586,6 @@ public class newOscillatoryModel : Agent
         // Assume each magnet has its own Rigidbody component
         Rigidbody magnetRb = magnet.RigidBody;
 
-        float time = Time.time;
-
         Vector3 normalizedRotationAxis = rotationAxis.normalized;
 
         // Calculate the direction of the magnet along its transform.forward axis
@@ -674,14 +663,13 @@ public class newOscillatoryModel : Agent
         var currents = BvecMatrix.PseudoInverse().Multiply(magneticFieldVector);
 
         // Calculate the normalized currents
-        float maxCurrent = (float)currents.AbsoluteMaximum();
+        double maxCurrent = currents.AbsoluteMaximum();
 
         for (int i = 0; i < currents.Count; i++)
         {
-            float normalizedCurrent = (float)currents[i];
             // Scales the currents so the largest in size becomes 4. For example, currents -1, 0, 3
             // become -4/3, 0, 4. This keeps their ratios, so the field keeps its direction.
-            currents[i] = 4f * normalizedCurrent / maxCurrent;
+            currents[i] = 4 * currents[i] / maxCurrent;
         }
         Debug.Log($"currents: {currents}");
         // Maps the rescaled currents back through the coil matrix to get the field they would
@@ -751,7 +739,7 @@ public class newOscillatoryModel : Agent
     // Sum the damping forces
         Vector3 totalDampingForce = tail1DampingForce + tail2DampingForce + tail3DampingForce;
 
-        return (totalDampingForce);
+        return totalDampingForce;
 }
 /// <summary>
 /// Keyboard control uses the same action layout as training: index 0 is B_y, index 1 is
