@@ -39,7 +39,7 @@ public class newOscillatoryModel : Agent
     Vector3 agentPos = Vector3.zero;
     Vector3 targetPos = Vector3.zero;
     /// <summary>
-    /// Stored each step but never read in the shown code.
+    /// Stored each step but never read.
     /// </summary>
     float previousDistXYZ = float.MaxValue;
     private Queue<Vector3> positionHistory = new Queue<Vector3>();
@@ -595,17 +595,17 @@ public class newOscillatoryModel : Agent
         Vector3 constantFieldDirection = constantFieldY * normalizedRotationAxis;
 
         // Oscillatory magnetic field perpendicular to the rotation axis (with sign following rotation direction)
-        Vector3 upVector = Vector3.Cross(normalizedRotationAxis, Vector3.up).normalized;
+        Vector3 perpendicularVector = Vector3.Cross(normalizedRotationAxis, Vector3.up).normalized;
 
         // The cross product with world up vanishes when the axis is vertical, so world right is
         // used as the fallback reference.
-        if (upVector == Vector3.zero)
+        if (perpendicularVector == Vector3.zero)
         {
-            // If rotationAxis is parallel to Vector3.up, use a different axis to get a valid up vector
-            upVector = Vector3.Cross(normalizedRotationAxis, Vector3.right).normalized;
+            // If rotationAxis is parallel to Vector3.up, use a different axis to get a valid perpendicular vector
+            perpendicularVector = Vector3.Cross(normalizedRotationAxis, Vector3.right).normalized;
         }
 
-        Vector3 oscillatoryFieldDirection = B_y * directionSign * upVector;
+        Vector3 oscillatoryFieldDirection = B_y * directionSign * perpendicularVector;
 
         // Combine the constant and oscillatory fields
         Vector3 magneticField = constantFieldDirection + oscillatoryFieldDirection;
